@@ -42,7 +42,7 @@ namespace Norvilin.TemplateManager
 		}
 
 		public void Execute(Object Application,
-							System.Int32 hwndOwner, ref Object[] ContextParams,
+							System.IntPtr hwndOwner, ref Object[] ContextParams,
 							ref Object[] CustomParams, ref wizardResult retval)
 		{
 			DTE applicationObject = (DTE)Application;
@@ -186,7 +186,6 @@ namespace Norvilin.TemplateManager
 			textFileReader.ValidationType = ValidationType.Schema;
 			textFileReader.ValidationEventHandler += new
 				System.Xml.Schema.ValidationEventHandler(ValidationHandler);
-			textFileReader.XmlResolver = null;
 
 			bool firstnode = true;
 
