@@ -60,7 +60,7 @@ namespace VisualStudio
 			}
 			IDTWizard wizard = (IDTWizard)Activator.CreateInstance(FindType(wizard_name));
 
-			string project_dir = Path.GetFullPath(sProjectDir);
+			string project_dir = Path.GetFullPath(sProjectDir).TrimEnd(Path.DirectorySeparatorChar);
 			object[] context = { "{0F90E1D1-4999-11D1-B6D1-00A0C90F2744}", Path.GetFileName(project_dir),
 				StandIn.Wrap(new ProjectItems(dte, project_dir)), project_dir, sNewItemName, _sDir, false };
 			object[] custom = custom_params.ToArray();
