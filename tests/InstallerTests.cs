@@ -24,11 +24,16 @@ namespace Norvilin.TemplateManager.Tests
 				"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", "CSharp",
 				"{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", "VB",
 				"{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}", "VC++" };
+			Machine.SetInstallDir(Machine.Src);
+
+			// VS with C# alone: C# still gets its file
+			Machine.SetValue(@"SOFTWARE\Microsoft\VisualStudio\7.1\Projects\" + languages[0], "ItemTemplatesDir", Path.Combine(vs, "CSharp alone"));
+			new CustomAction().RunAfterInstall();
+			Assert.True(File.Exists(Path.Combine(vs, "CSharp alone/Norvilin Template Manager/Class.vsz")));
+
 			for (int i = 0; i < languages.Length; i += 2) {
 				Machine.SetValue(@"SOFTWARE\Microsoft\VisualStudio\7.1\Projects\" + languages[i], "ItemTemplatesDir", Path.Combine(vs, languages[i + 1]));
 			}
-			Machine.SetInstallDir(Machine.Src);
-
 			new CustomAction().RunAfterInstall();
 			string[] copied = new string[3];
 			for (int i = 0; i < 3; i++) {

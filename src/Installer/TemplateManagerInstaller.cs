@@ -40,19 +40,19 @@ namespace Norvilin.TemplateManager.Installer
 			RegistryKey rkProj = Registry.LocalMachine.OpenSubKey("SOFTWARE")
 				.OpenSubKey("Microsoft").OpenSubKey("VisualStudio").OpenSubKey("7.1").OpenSubKey("Projects")
 				.OpenSubKey("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}");
-			_sCSProjItemPath = (string)rkProj.GetValue("ItemTemplatesDir");
+			_sCSProjItemPath = rkProj == null ? null : (string)rkProj.GetValue("ItemTemplatesDir");
 
 			// VBProjProj
 			rkProj = Registry.LocalMachine.OpenSubKey("SOFTWARE")
 				.OpenSubKey("Microsoft").OpenSubKey("VisualStudio").OpenSubKey("7.1").OpenSubKey("Projects")
 				.OpenSubKey("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}");
-			_sVBProjItemPath = (string)rkProj.GetValue("ItemTemplatesDir");
+			_sVBProjItemPath = rkProj == null ? null : (string)rkProj.GetValue("ItemTemplatesDir");
 
 			// CPProj
 			rkProj = Registry.LocalMachine.OpenSubKey("SOFTWARE")
 				.OpenSubKey("Microsoft").OpenSubKey("VisualStudio").OpenSubKey("7.1").OpenSubKey("Projects")
 				.OpenSubKey("{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}");
-			_sCPPProjItemPath = (string)rkProj.GetValue("ItemTemplatesDir");
+			_sCPPProjItemPath = rkProj == null ? null : (string)rkProj.GetValue("ItemTemplatesDir");
 		}
 
 		private void CopyAllFiles(string sSourceDir, string sDestDir)
@@ -83,18 +83,25 @@ namespace Norvilin.TemplateManager.Installer
 
 			string dir_name = (string)rkHK.GetValue("InstallDir");
 
-			// Copy CS Templates
-			string source_dir = Path.Combine(dir_name, @"VSZ files\CSharp\Project Items\Norvilin Template Manager");
-			string target_dir = Path.Combine(_sCSProjItemPath, "Norvilin Template Manager");
-			CopyAllFiles(source_dir, target_dir);
+			string source_dir, target_dir;
+			// Copy CS Templates, where VS has the language
+			if (_sCSProjItemPath != null) {
+				source_dir = Path.Combine(dir_name, @"VSZ files\CSharp\Project Items\Norvilin Template Manager");
+				target_dir = Path.Combine(_sCSProjItemPath, "Norvilin Template Manager");
+				CopyAllFiles(source_dir, target_dir);
+			}
 			// Copy VisualBasic Templates
-			source_dir = Path.Combine(dir_name, @"VSZ files\VB\Project Items\Norvilin Template Manager");
-			target_dir = Path.Combine(_sVBProjItemPath, "Norvilin Template Manager");
-			CopyAllFiles(source_dir, target_dir);
+			if (_sVBProjItemPath != null) {
+				source_dir = Path.Combine(dir_name, @"VSZ files\VB\Project Items\Norvilin Template Manager");
+				target_dir = Path.Combine(_sVBProjItemPath, "Norvilin Template Manager");
+				CopyAllFiles(source_dir, target_dir);
+			}
 			// Copy CPP Templates
-			source_dir = Path.Combine(dir_name, @"VSZ files\VC++\Project Items\Norvilin Template Manager");
-			target_dir = Path.Combine(_sCPPProjItemPath, "Norvilin Template Manager");
-			CopyAllFiles(source_dir, target_dir);
+			if (_sCPPProjItemPath != null) {
+				source_dir = Path.Combine(dir_name, @"VSZ files\VC++\Project Items\Norvilin Template Manager");
+				target_dir = Path.Combine(_sCPPProjItemPath, "Norvilin Template Manager");
+				CopyAllFiles(source_dir, target_dir);
+			}
 		}
 	}
 }
