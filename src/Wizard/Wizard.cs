@@ -95,7 +95,6 @@ namespace Norvilin.TemplateManager
 
 
 				win = projitem.Open(EnvDTE.Constants.vsViewKindPrimary);
-				EnvDTE.TextWindow textWin = (EnvDTE.TextWindow)win.Object;
 				doc = win.Document;
 				td = (TextDocument)doc.Object(@"TextDocument");
 

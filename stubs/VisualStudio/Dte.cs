@@ -178,17 +178,9 @@ namespace VisualStudio
 			_doc = doc;
 		}
 
-		public object Object {
-			get { return new TextWindow(); }
-		}
-
 		public Document Document {
 			get { return _doc; }
 		}
-	}
-
-	public class TextWindow
-	{
 	}
 
 	public class Document
